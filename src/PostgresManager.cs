@@ -35,13 +35,13 @@ public class PostgresManager : AbstractDatabaseManager {
 		/// Builds a pg_ctl command line as data directory, then extra args, then the command verb.
 		/// </summary>
 		Process ControlServer(String command, String args = null) {
-			return Tools.RunProgram(Path.Combine(EffectiveBinDir, "pg_ctl.exe"), $"-D {ProcessRunner.QuotedPath(EffectiveDataDir)} {args} {command}");
+			return Tools.RunProgram(Path.Combine(EffectiveBinDir, "pg_ctl"), $"-D {ProcessRunner.QuotedPath(EffectiveDataDir)} {args} {command}");
 		}
 
 		public Process StartServer()	{
 			Directory.CreateDirectory(Path.GetDirectoryName(EffectiveLogFilePath));
 			var args = new List<String>();
-			args.Add("-l " + ProcessRunner.QuotedPath(LogFilePath));
+			args.Add("-l " + ProcessRunner.QuotedPath(EffectiveLogFilePath));
 			if (Port != 0)
 				args.Add($"-o \"-p {Port}\"");
 			// Start does not wait for the process, so the caller owns the returned process.
@@ -60,8 +60,8 @@ public class PostgresManager : AbstractDatabaseManager {
 		public bool IsRunning()	{
 			Process p = ControlServer("status");
 			p.WaitForExit();
-			// Only exit code 3 counts as not running; any other status code reads as running.
-			return p.ExitCode != 3;
+			// Only exit code 0 counts as running; 3 is no server running, 4 no data directory.
+			return p.ExitCode == 0;
 		}
 
 	}
