@@ -16,9 +16,9 @@ namespace ALBELOR.Data {
 		public const string InsertProcPrefix = "Insert_";
 
 		void Init() {
-			this.SQLNamePrefix = "`";
+			this.SQLNamePrefix = "\"";
 			this.SQLNameSuffix = this.SQLNamePrefix;
-			this.ParamNamePrefix = "?";
+			this.ParamNamePrefix = "@";
 			BoxedJoin = true;
 		}
 
@@ -53,7 +53,7 @@ namespace ALBELOR.Data {
 		public static string SqlDsn(string server, string dbname, string user, string pwd, int port = 0) {
 			// Port 0 means no port key, so the driver's default port applies.
 			var portPart = port != 0 ? $"port={port};" : "";
-			return $"server={server};{portPart}user id={user};password={pwd};database={dbname};pooling=false;Allow Zero Datetime=True;Convert Zero Datetime=True";
+			return $"server={server};{portPart}user id={user};password={pwd};database={dbname};pooling=false";
         }
 
 		protected override System.Data.IDbConnection NewConnection() {
@@ -97,8 +97,7 @@ namespace ALBELOR.Data {
 		}
 
 		/// <summary>
-		/// Maps a field data type to an Npgsql parameter type. Any type not listed here throws, and
-		/// that includes Bytes, even though DbType gives it a column type.
+		/// Maps a field data type to an Npgsql parameter type. Any type not listed here throws.
 		/// </summary>
 		public override IDbDataParameter GetParameter(int i, string datatype, bool required)	{
 			NpgsqlDbType sqlType = NpgsqlDbType.Integer;
@@ -128,6 +127,7 @@ namespace ALBELOR.Data {
 				case DataType.Guid:
 					sqlType = NpgsqlDbType.Uuid;
 					break;
+				case DataType.Bytes:sqlType = NpgsqlDbType.Bytea; break;
 				default:
 					throw new DatabaseException("Unknown SQL param type: " + datatype);
 			}
@@ -136,7 +136,7 @@ namespace ALBELOR.Data {
 		}
 
 		public override void RenameTable(string oldname, string name) {
-			ExecSQL("rename table "+SQLName(oldname) + " to "+SQLName(name));
+			ExecSQL("alter table "+SQLName(oldname) + " rename to "+SQLName(name));
 		}
 
 		public override string IdentSQL(string table, string sql) {
@@ -146,7 +146,7 @@ namespace ALBELOR.Data {
 
 		public override void DropTable(string name) {
 			var tab = SQLName(name);
-			ExecSQL("DROP TABLE IF EXISTS '" + tab+"' CASCADE");
+			ExecSQL("DROP TABLE IF EXISTS " + tab+" CASCADE");
 		}
 
 		/// <summary>
