@@ -23,9 +23,9 @@ namespace ALBELOR.Data {
 		public string EffectiveDataDir => Path.GetFullPath(DataDir);
 
 		/// <summary>
-		/// LogFilePath, or a log file inside the data directory when that is not set
+		/// the full path of LogFilePath, or a log file inside the data directory when that is not set
 		/// </summary>
-		public string EffectiveLogFilePath => LogFilePath ?? Path.Combine(EffectiveDataDir, "server.log");
+		public string EffectiveLogFilePath => Path.GetFullPath(LogFilePath ?? Path.Combine(EffectiveDataDir, "server.log"));
 
 		/// <summary>
 		/// Creates the data directory and returns its path; returns null, or throws when

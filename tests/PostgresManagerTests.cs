@@ -8,6 +8,7 @@ namespace ALBELOR.Data.Tests {
 		[Fact]
 		public void CreatesStartsChecksAndStopsServer() {
 			var m = ServerFixture.NewManager();
+			m.LogFilePath = Path.GetRandomFileName();
 			Assert.False(m.IsRunning());
 			m.InstantiateServer();
 			Assert.True(File.Exists(Path.Combine(m.DataDir, "PG_VERSION")));
@@ -23,6 +24,8 @@ namespace ALBELOR.Data.Tests {
 				m.StopServer();
 			}
 			Assert.False(m.IsRunning());
+			Assert.True(File.Exists(m.LogFilePath));
+			File.Delete(m.LogFilePath);
 			Assert.Throws<Exception>(() => m.StopServer());
 			Directory.Delete(m.DataDir, true);
 		}
