@@ -27,6 +27,8 @@ public class PostgresManager : AbstractDatabaseManager {
                 // initdb is awaited here so that the temp file is not removed before initdb has
                 // read it.
                 p.WaitForExit();
+                if (p.ExitCode != 0)
+                    throw new Exception($"cannot create db, error code {p.ExitCode}");
             }
 		}
 

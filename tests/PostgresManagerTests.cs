@@ -10,6 +10,10 @@ namespace ALBELOR.Data.Tests {
 			var m = ServerFixture.NewManager();
 			m.LogFilePath = Path.GetRandomFileName();
 			Assert.False(m.IsRunning());
+			var password = m.AdminPassword;
+			m.AdminPassword = "";
+			Assert.Throws<Exception>(() => m.InstantiateServer());
+			m.AdminPassword = password;
 			m.InstantiateServer();
 			Assert.True(File.Exists(Path.Combine(m.DataDir, "PG_VERSION")));
 			m.InstantiateServer();
