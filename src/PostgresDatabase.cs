@@ -211,8 +211,8 @@ namespace ALBELOR.Data {
 		}
 		public override void Clear() {
 			// Drops each table in the schema named by the DSN's database key, one after another as
-			// the import reader walks the list.
-			using (var imp = new DataImport(this, DataImport.Modes.Create,"select TABLE_NAME from INFORMATION_SCHEMA.TABLES WHERE table_schema = "
+			// the import reader walks the list; views are left out, as DROP TABLE refuses them.
+			using (var imp = new DataImport(this, DataImport.Modes.Create,"select TABLE_NAME from INFORMATION_SCHEMA.TABLES WHERE table_type = 'BASE TABLE' and table_schema = "
 			                               +SQLString(GetShortDbName() ?? "")))	{
 				while (imp.Read()) {
 					var tname = imp.GetString(0);

@@ -72,8 +72,10 @@ namespace ALBELOR.Data.Tests {
 			Assert.True(db.TableExists("c"));
 			db.DropTable("c");
 			Assert.False(db.TableExists("c"));
+			db.ExecSQL("create view v as select 1 as one");
 			db.Clear();
 			Assert.False(db.TableExists("b"));
+			db.ExecSQL("drop view v");
 		}
 
 		[Fact]
