@@ -52,7 +52,7 @@ public class PostgresManager : AbstractDatabaseManager {
 		}
 
 		public void StopServer() {
-			Process p = ControlServer("stop");
+			using Process p = ControlServer("stop");
 			p.WaitForExit();
 			if (p.ExitCode != 0) {
 				throw new Exception($"cannot stop db, error code {p.ExitCode}");
@@ -60,7 +60,7 @@ public class PostgresManager : AbstractDatabaseManager {
 		}
 
 		public bool IsRunning()	{
-			Process p = ControlServer("status");
+			using Process p = ControlServer("status");
 			p.WaitForExit();
 			// Only exit code 0 counts as running; 3 is no server running, 4 no data directory.
 			return p.ExitCode == 0;
