@@ -18,11 +18,11 @@ public class PostgresManager : AbstractDatabaseManager {
 			if (dataDir == null)
 				return;
 			var bin = Path.Combine(EffectiveBinDir, "initdb");
-			var pwfname ="-U "+AdminUser+" -A password";
+			var authArgs ="-U "+AdminUser+" -A password";
             // The admin password goes through a temporary file that exists only until initdb
             // exits.
             using(var f = new TempFile("pwFile", AdminPassword)) {
-                var cmd = $"{pwfname} --pwfile={ProcessRunner.QuotedPath(f.FilePath)} -E utf8 -D {ProcessRunner.QuotedPath(dataDir)}";
+                var cmd = $"{authArgs} --pwfile={ProcessRunner.QuotedPath(f.FilePath)} -E utf8 -D {ProcessRunner.QuotedPath(dataDir)}";
                 var p = Tools.RunProgram(bin, cmd);
                 // initdb is awaited here so that the temp file is not removed before initdb has
                 // read it.
