@@ -61,8 +61,7 @@ namespace ALBELOR.Data {
 		}
 
 		public override DateTime GetCurrentDateTime() {
-			var v = ExecSQLScalar("select now()");
-			return (DateTime)v;
+			return (DateTime)ExecSQLScalar("select now()");
 		}
 
 
@@ -145,8 +144,7 @@ namespace ALBELOR.Data {
 
 
 		public override void DropTable(string name) {
-			var tab = SQLName(name);
-			ExecSQL("DROP TABLE IF EXISTS " + tab+" CASCADE");
+			ExecSQL("DROP TABLE IF EXISTS " + SQLName(name)+" CASCADE");
 		}
 
 		/// <summary>

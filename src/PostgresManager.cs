@@ -47,8 +47,7 @@ public class PostgresManager : AbstractDatabaseManager {
 			if (Port != 0)
 				args.Add($"-o \"-p {Port}\"");
 			// Start does not wait for the process, so the caller owns the returned process.
-			Process p = ControlServer("start", String.Join(" ", args));
-			return p;
+			return ControlServer("start", String.Join(" ", args));
 		}
 
 		public void StopServer() {
