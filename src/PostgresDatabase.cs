@@ -1,4 +1,3 @@
-using ALBELOR.Data;
 using Npgsql;
 using NpgsqlTypes;
 using System;

@@ -1,10 +1,8 @@
-using ALBELOR.Data;
 using ALBELOR.Sys;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace ALBELOR.Data {
 public class PostgresManager : AbstractDatabaseManager {
